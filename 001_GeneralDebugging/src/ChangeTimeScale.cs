@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace General.Debugging
+{
+    public class ChangeTimeScale : MonoBehaviour
+    {
+        [SerializeField]
+        private bool _isActive = false;
+        [SerializeField, Range(0.0f, 1.0f)]
+        private float _timeScaleToBe = 0.5f;
+        private float CurrentTimeScale => Time.timeScale;
+
+        public void LateUpdate()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace General.Debugging
+{
+    public static class MyDebug
+    {
+        /// <summary>
+        /// Signatures mirror the UnityEngine.Debug logging calls, with an optional context object.
+        /// </summary>
+        public static void Log(object message, UnityEngine.Object context)
+        {
+        }
+
+        public static void Log(object message)
+        {
+        }
+
+        public static void LogWarning(object message)
+        {
+        }
+
+        public static void LogWarning(object message, UnityEngine.Object context)
+        {
+        }
+    }
+
+}

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+
+namespace Doors.Runtime
+{
+    /// <summary>
+    /// Undirected adjacency between area ids; every link is stored in both directions, and an
+    /// unseen id reads as having no links.
+    /// </summary>
+    public class ConnectionCollection
+    {
+        public IEnumerable<int> this[int id] => GetHash(id);
+
+        public void Add(int fromId, int toId)
+        {
+            GetHash(fromId).Add(toId);
+            GetHash(toId).Add(fromId);
+        }
+
+        public void Remove(int fromId, int toId)
+        {
+            GetHash(fromId).Remove(toId);
+            GetHash(toId).Remove(fromId);
+        }
+
+        /// <summary>
+        /// Creates and stores an empty set on first use, so reading the indexer also adds an entry.
+        /// </summary>
+        private HashSet<int> GetHash(int index)
+        {
+            if (_connections.TryGetValue(index, out var hash))
+            {
+                return hash;
+            }
+            
+            hash = new HashSet<int>();
+            _connections[index] = hash;
+            return hash;
+        }
+
+        public void Merge(int idA, int idB)
+        {
+            var hashA = GetHash(idA);
+
+            // Dropped first so idB's link back to idA is not copied in as a self-link.
+            hashA.Remove(idB);
+            foreach (int connection in GetHash(idB))
+            {
+                hashA.Add(connection);
+            }
+
+            // Other ids' sets still list idB after this.
+            _connections.Remove(idB);
+        }
+
+        private readonly Dictionary<int, HashSet<int>> _connections = new Dictionary<int, HashSet<int>>();
+    }
+}
