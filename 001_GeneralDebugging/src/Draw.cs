@@ -8,7 +8,8 @@ namespace General.Debugging
         public enum DrawMode
         {
             Debug,
-            Gizmos
+            Gizmos,
+            GizmosDrawRay
         }
 
         public static void DrawCross(Vector3 position, float size, Color color, DrawMode drawMode = DrawMode.Debug, float duration = 1f)
@@ -45,8 +46,8 @@ namespace General.Debugging
             }
             // Middle point
             var intermediateEnd = start + (end - start) * 0.5f;
-            DrawArrowedLine(start, intermediateEnd, color, drawMode, duration, arrowheadLength, arrowheadAngle);
-            DrawArrowedLine(intermediateEnd, end, color, drawMode, duration, arrowheadLength, arrowheadAngle);
+            DrawArrowedLine(start, intermediateEnd, color, drawMode, duration, arrowheadLength, arrowheadAngle, maxLength);
+            DrawArrowedLine(intermediateEnd, end, color, drawMode, duration, arrowheadLength, arrowheadAngle, maxLength);
         }
         /// <summary>
         /// Draw an arrow from start to finish
@@ -83,13 +84,31 @@ namespace General.Debugging
                 return;
             }
             var middle = start + (end - start) * 0.5f;
-            DrawChevronArrowedLine(start, middle, color, drawMode, duration, chevronSize, chevronSpacing);
-            DrawChevronArrowedLine(middle, end, color, drawMode, duration, chevronSize, chevronSpacing);
+            DrawChevronArrowedLine(start, middle, color, drawMode, duration, chevronSize, chevronSpacing, minLength);
+            DrawChevronArrowedLine(middle, end, color, drawMode, duration, chevronSize, chevronSpacing, minLength);
         }
 
         public static void DrawChevronArrow(Vector3 start, Vector3 end, Color color, DrawMode drawMode = DrawMode.Debug,
             float duration = 1f, float chevronSize = 0.2f, float chevronSpacing = 0.15f)
         {
+            if (end == start) return;
+
+            var direction = (end - start).normalized;
+            var perpendicular = SideAxis(direction);
+
+            // Two strokes from end, back by chevronSpacing and out by chevronSize on each side.
+            var chevronBase = end - direction * chevronSpacing;
+            Path(color, drawMode, duration, chevronBase + perpendicular * chevronSize, end, chevronBase - perpendicular * chevronSize);
+        }
+
+        /// <summary>
+        /// A unit axis across direction: the cross product with world up, or with world forward when
+        /// direction is vertical and that product is zero.
+        /// </summary>
+        private static Vector3 SideAxis(Vector3 direction)
+        {
+            var side = Vector3.Cross(direction, Vector3.up);
+            return side.sqrMagnitude > 1e-6f ? side.normalized : Vector3.Cross(direction, Vector3.forward).normalized;
         }
 
         /// <summary>
@@ -102,10 +121,8 @@ namespace General.Debugging
             if (end == start) return;
 
             var direction = (end - start).normalized;
-            var up = Vector3.up;
-            // The cross product with world up is zero for vertical directions, so the chevron then
-            // collapses onto its base points.
-            var perpendicular = Vector3.Cross(direction, up).normalized;
+            // Across the direction, also for vertical directions.
+            var perpendicular = SideAxis(direction);
 
             // Define chevron points
             var chevronBase = start - direction * chevronSpacing; // Add space behind the arrow start for chevrons
@@ -138,6 +155,10 @@ namespace General.Debugging
             {
                 GizmoLine(start, end, color);
             }
+            else if (drawMode == DrawMode.GizmosDrawRay)
+            {
+                GizmoRay(start, end, color);
+            }
             else
             {
                 DebugLine(start, end, color, duration);
@@ -157,6 +178,14 @@ namespace General.Debugging
             var oldColor = Gizmos.color;
             Gizmos.color = color;
             Gizmos.DrawLine(start, end);
+            Gizmos.color = oldColor;
+        }
+
+        private static void GizmoRay(Vector3 start, Vector3 end, Color color)
+        {
+            var oldColor = Gizmos.color;
+            Gizmos.color = color;
+            Gizmos.DrawRay(start, end - start);
             Gizmos.color = oldColor;
         }
 

@@ -18,7 +18,7 @@ namespace Doors.Runtime
         /// <summary>
         /// Serialization needs a parameterless constructor; the default area becomes area 0.
         /// </summary>
-        public DoorGraph() : this(AgentType.Humanoid, default)
+        public DoorGraph() : this(AgentType.HumanoidNormal, default)
         {
             
         }

@@ -88,7 +88,7 @@ namespace Enemies.NavigationSimpleFly
             {
                 success = false;
             }
-            request.State = success ? PathRequestState.Success : PathRequestState.Fail;
+            request.State = success ? PathRequestState.Completed : PathRequestState.Failed;
             return request.State;
         }
     }
