@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Doors.Runtime;
 using Enemies.EnemyAi;
+using General.Debugging;
 using Enemies.Runtime;
 using TMPro;
 using UnityEngine;
@@ -25,8 +26,34 @@ namespace Example
     {
         private static void Main()
         {
+            Debugging();
             PowerLevel();
             Doors();
+        }
+
+        private static void Debugging()
+        {
+            Console.WriteLine("== Debugging tools");
+            var mover = new GameObject("Mover");
+            var trail = mover.AddComponent<TrailGizmo>();
+            Engine.Set(trail, "_gradient", new Gradient { colorKeys = new[] { new GradientColorKey(Color.green, 0), new GradientColorKey(Color.red, 1) } });
+            Engine.Set(mover.AddComponent<FrameTrailGizmo>(), "_maxLength", 20);
+            var fps = new GameObject("Fps");
+            fps.AddComponent<FpsDisplay>().textFps = fps.AddComponent<TextMeshProUGUI>();
+            Engine.Set(new GameObject("SlowMotion").AddComponent<ChangeTimeScale>(), "_isActive", true);
+
+            for (int frame = 0; frame < 100; frame++)
+            {
+                mover.transform.position = new Vector3(frame * 0.05f, 0, 0);
+                Engine.Frame(1, 1f / 60);
+            }
+            Console.WriteLine($"time scale {Time.timeScale}, fps shown {fps.GetComponent<TMP_Text>().text}");
+            Engine.DrawGizmos();
+            var drawn = Engine.Drawn.GroupBy(d => d.Kind).Select(g => $"{g.Count()} {g.Key}");
+            Console.WriteLine($"trails drew {string.Join(", ", drawn)}");
+            Console.WriteLine($"speed labels {string.Join(" ", Engine.Drawn.Where(d => d.Kind == "Label").Select(d => d.Text))}");
+            MyDebug.Log("MyDebug forwards to the engine's log", mover);
+            Engine.UnloadScene();
         }
 
         private static void PowerLevel()

@@ -12,7 +12,12 @@ namespace General.Debugging
 
         public void LateUpdate()
         {
-            
+            // Back to normal speed while not active.
+            var timeScale = _isActive ? _timeScaleToBe : 1f;
+            if (!Mathf.Approximately(CurrentTimeScale, timeScale))
+            {
+                Time.timeScale = timeScale;
+            }
         }
     }
 }

@@ -211,13 +211,48 @@ namespace General.Debugging
             Gizmos.DrawLine(new Vector3(maxPosition.x, min.y, maxPosition.z), new Vector3(maxPosition.x, maxPosition.y, maxPosition.z));
         }
 
+        /// <summary>
+        /// Outlines a capsule centred at position along rotation's up axis, with a wire sphere at each
+        /// end and four lines joining them; height is the total height.
+        /// </summary>
         public static void DrawWireCapsule(Vector3 position, Quaternion rotation, float radius, float height, Color color = default)
         {
-
+            var (bottom, top) = GetCapsuleCenters(position, rotation, radius, height);
+            var oldColor = Gizmos.color;
+            Gizmos.color = color;
+            Gizmos.DrawWireSphere(bottom, radius);
+            Gizmos.DrawWireSphere(top, radius);
+            foreach (var side in new[] { Vector3.right, Vector3.left, Vector3.forward, -Vector3.forward })
+            {
+                var offset = rotation * side * radius;
+                Gizmos.DrawLine(bottom + offset, top + offset);
+            }
+            Gizmos.color = oldColor;
         }
+
+        /// <summary>
+        /// Fills the same capsule with solid spheres along its axis, no farther apart than the radius.
+        /// </summary>
         public static void DrawSolidCapsule(Vector3 position, Quaternion rotation, float radius, float height, Color color = default)
         {
+            var (bottom, top) = GetCapsuleCenters(position, rotation, radius, height);
+            var oldColor = Gizmos.color;
+            Gizmos.color = color;
+            int steps = Mathf.CeilToInt(Vector3.Distance(bottom, top) / Mathf.Max(radius, 0.01f));
+            for (int i = 0; i <= steps; i++)
+            {
+                Gizmos.DrawSphere(steps == 0 ? bottom : Vector3.Lerp(bottom, top, (float)i / steps), radius);
+            }
+            Gizmos.color = oldColor;
+        }
 
+        /// <summary>
+        /// Centres of the end spheres; they meet at position when height is at most twice the radius.
+        /// </summary>
+        private static (Vector3 bottom, Vector3 top) GetCapsuleCenters(Vector3 position, Quaternion rotation, float radius, float height)
+        {
+            var halfAxis = rotation * Vector3.up * Mathf.Max(0f, height * 0.5f - radius);
+            return (position - halfAxis, position + halfAxis);
         }
 
         public static void DrawGizmo(this CharacterController characterController, Vector3 position, Color color = default, DrawMode drawMode = DrawMode.Debug)

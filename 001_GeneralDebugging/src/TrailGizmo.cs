@@ -136,6 +136,11 @@ namespace General.Debugging
                             fontSize = 10
                         };
                         style.normal.textColor = color;
+#if UNITY_EDITOR
+                        UnityEditor.Handles.Label(textPosition, approximateSpeed.ToString("F1"), style);
+#endif
+                        // The next label goes on the other side.
+                        flipPositionStateForVisual = !flipPositionStateForVisual;
                     }
 
                 }
