@@ -20,6 +20,13 @@ namespace Example
     }
 
     /// <summary>
+    /// Plays a component of the game that adds to an object's power level.
+    /// </summary>
+    internal class Term : MonoBehaviour, IPowerLevelTerm
+    {
+    }
+
+    /// <summary>
     /// Does the engine's part: builds each scene in code, runs frames and prints what the scripts did.
     /// </summary>
     internal static class Program
@@ -29,6 +36,7 @@ namespace Example
             Debugging();
             PowerLevel();
             Doors();
+            EnemyHelpers();
         }
 
         private static void Debugging()
@@ -88,14 +96,47 @@ namespace Example
             var graph = DoorGraph.Create(AgentType.HumanoidNormal, Vector3.zero);
             graph.SetSize(5);
             void Show(string step) =>
-                Console.WriteLine($"{step}: open {string.Join(",", graph.Areas.Where(a => a.IsOpen).Select(a => a.Id))}");
+                Console.WriteLine($"{step}: areas {string.Join(",", graph.Areas.Select(a => a.Id))}, open {string.Join(",", graph.Areas.Where(a => a.IsOpen).Select(a => a.Id))}");
             Show("five areas");
             graph.Connect(1, 2);
             Show("1-2 linked");
-            graph.Connect(0, 1);
-            Show("0-1 linked");
-            graph.Connect(new List<int> { 2, 3 });
-            Show("2-3 linked");
+            graph.Connect(3, 4);
+            graph.TryMerge(2, 3);
+            Show("3-4 linked, 3 merged into 2");
+            graph.Connect(0, 4);
+            Show("0-4 linked");
+            graph.SetSize(5);
+            Show("grown back to five");
+            graph.Connect(new List<int> { 0, 5 });
+            Show("0-5 linked");
+
+            var far = new Vector3(20, 0, 0);
+            bool NearFar(Vector3 sample) => Vector3.Distance(sample, far) < 1;
+            var area = graph.GetOrCreateDoorArea(far, NearFar);
+            Console.WriteLine($"area at {far}: {area.Id}, asked again: {graph.GetOrCreateDoorArea(far, NearFar).Id}");
+            graph.OpenArea(area.Id);
+            Show($"area {area.Id} opened");
+        }
+
+        private static void EnemyHelpers()
+        {
+            Console.WriteLine("== Enemy helpers");
+            var profiled = new GameObject("Profiled").AddComponent<ProfilerTest>();
+            Engine.Frame();
+            Console.WriteLine($"profiler samples: {string.Join(", ", Engine.ProfilerSamples)}");
+
+            var weapon = new GameObject("WeaponData_Rifle_TEST");
+            new GameObject("Barrel").transform.parent = weapon.transform;
+            var scope = new GameObject("Scope");
+            scope.AddComponent<Term>();
+            scope.transform.parent = weapon.transform;
+            Console.WriteLine($"{weapon.name.NiceWeaponName()} has {weapon.GetTermsInChildren().Count()} power term(s); " +
+                              $"{"SurvivorFeatures_Damage".NiceName()} is the nice name of SurvivorFeatures_Damage");
+
+            var target = new Vector3(3, 0, 4);
+            Console.WriteLine($"target 5 away in range 5: {Vector3.zero.IsInRange(target, 5)}, in range 4: {Vector3.zero.IsInRange(target, 4)}, " +
+                              $"no target: {Vector3.zero.IsInRange(Vector3.positiveInfinity, float.PositiveInfinity)}");
+            Engine.UnloadScene();
         }
     }
 }

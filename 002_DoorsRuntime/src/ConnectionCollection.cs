@@ -41,14 +41,19 @@ namespace Doors.Runtime
         {
             var hashA = GetHash(idA);
 
-            // Dropped first so idB's link back to idA is not copied in as a self-link.
+            // The link between the two is dropped rather than turned into a self-link.
             hashA.Remove(idB);
             foreach (int connection in GetHash(idB))
             {
+                if (connection == idA) continue;
                 hashA.Add(connection);
+
+                // Other ids' links to idB now point at idA.
+                var hash = GetHash(connection);
+                hash.Remove(idB);
+                hash.Add(idA);
             }
 
-            // Other ids' sets still list idB after this.
             _connections.Remove(idB);
         }
 

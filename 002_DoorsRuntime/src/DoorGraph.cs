@@ -113,9 +113,8 @@ namespace Doors.Runtime
 
         public void AddArea(ref DoorArea newArea)
         {
-            int nextIndex = _doorAreas.Count;
-            // The new id is the list count, so after a merge removes an area this can repeat an id
-            // still in use, e.g. ids 0,1,2 with 1 merged away give 2 again.
+            // The new id is above every id in use, so ids 0 and 2 left after a merge give 3.
+            int nextIndex = _doorAreas.Max(x => x.Id) + 1;
             newArea.Id = nextIndex;
             _doorAreas.Add(newArea);
         }

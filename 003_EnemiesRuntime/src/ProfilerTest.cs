@@ -11,8 +11,12 @@ namespace Enemies.Runtime
     {
         private void Update()
         {
+            Profiler.BeginSample("HeavyCalculation first");
             HeavyCalculation();
+            Profiler.EndSample();
+            Profiler.BeginSample("HeavyCalculation second");
             HeavyCalculation();
+            Profiler.EndSample();
         }
 
         private void HeavyCalculation()

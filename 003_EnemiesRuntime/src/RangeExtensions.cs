@@ -10,8 +10,9 @@ namespace Enemies.Runtime
             // having no position.
             actualDistance = float.MaxValue;
             
-            // A position of positive infinity is treated as no target and is never in range.
-            if (toPosition == Vector3.positiveInfinity)
+            // A position of positive infinity is treated as no target and is never in range. Equals
+            // compares exactly; the approximate == is false for infinities.
+            if (toPosition.Equals(Vector3.positiveInfinity))
                 return default;
             
             actualDistance = Vector3.Distance(fromPosition, toPosition);
@@ -25,7 +26,7 @@ namespace Enemies.Runtime
         
         public static bool IsInRange(this Vector3 fromPosition, Vector3 toPosition, float maxDistance)
         {
-            if (toPosition == Vector3.positiveInfinity)
+            if (toPosition.Equals(Vector3.positiveInfinity))
                 return default;
             
             if (Vector3.Distance(fromPosition, toPosition) > maxDistance)
