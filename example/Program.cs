@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Doors.Runtime;
 using Enemies.EnemyAi;
+using Enemies.NavigationSimpleFly;
 using General.Debugging;
 using Enemies.Runtime;
 using TMPro;
@@ -37,6 +38,31 @@ namespace Example
             PowerLevel();
             Doors();
             EnemyHelpers();
+            FlyingGraph();
+        }
+
+        private static void FlyingGraph()
+        {
+            Console.WriteLine("== Flying navigation: graph");
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            var scene = FlyScene.Build();
+            var nodes = scene.Graph.Nodes;
+            Console.WriteLine($"generated {nodes.Count} nodes with {nodes.Sum(n => n.ConnectedNodes.Count)} links in {watch.ElapsedMilliseconds} ms");
+            Console.WriteLine($"choke nodes: {string.Join(", ", scene.Graph.GetComponentsInChildren<SimpleFlyNode>().Where(n => n.name.StartsWith("Door")).Select(n => $"{n.name} at {n.Position}"))}");
+
+            void ShowPath(string title)
+            {
+                var path = new SimpleFlyPath(scene.Graph);
+                path.Calculate(FlyScene.West, FlyScene.East);
+                var waypoints = new List<string>();
+                while (path.TryGetNextWaypoint(out var waypoint))
+                    waypoints.Add(waypoint is SimpleFlyNode node ? $"{node.name}{node.Position}" : waypoint.Position.ToString());
+                Console.WriteLine($"{title}: {FlyScene.West} -> {string.Join(" -> ", waypoints)}");
+            }
+            ShowPath("door shut");
+            scene.Choke.OnOpen.AddListener(() => Console.WriteLine("door opened"));
+            scene.Choke.Open();
+            ShowPath("door open");
         }
 
         private static void Debugging()

@@ -119,10 +119,10 @@ namespace Enemies.NavigationSimpleFly
     }
 
     /// <summary>
-    /// Squared distance, so it can be much larger than the remaining path length: 3 units away
-    /// scores 9. Routes found need not be the shortest.
+    /// Straight-line distance, which never exceeds the remaining path length, so the route found is
+    /// the shortest.
     /// </summary>
-    private static float Heuristic(INode nodeA, INode nodeB) => (nodeA.Position - nodeB.Position).sqrMagnitude;
+    private static float Heuristic(INode nodeA, INode nodeB) => (nodeA.Position - nodeB.Position).magnitude;
 
     private static List<INode> ReconstructPath(INode current)
     {

@@ -29,6 +29,7 @@ namespace Enemies.NavigationSimpleFly
     
     private readonly Collider[] _colliders = new Collider[5];
 
+    [ContextMenu("Get Obstacle Layer Mask From Project Settings")]
     private void GetObstacleLayerMaskFromProjectSettings() =>
       _obstacleLayerMask = _layer.GetObstacleLayerMask();
 

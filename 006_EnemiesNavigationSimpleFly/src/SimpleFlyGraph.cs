@@ -29,8 +29,21 @@ namespace Enemies.NavigationSimpleFly
     }
     public IReadOnlyList<INode> Nodes => _nodes;
 
+    /// <summary>
+    /// Replaces the nodes that are not kept with the choke points' nodes and up to
+    /// _maxNumberOfNodes sampled ones, then links them all.
+    /// </summary>
     public void GenerateGraph()
     {
+      _pointSource = _pointSourceReference != null ? _pointSourceReference.GetComponent<IPointSource>() : null;
+      if (_pointSource == null) return;
+
+      KillNodes(excludeKeep: true);
+      CreateChokeNodes();
+      CreateNodesByRandom(_pointSource, _maxNumberOfNodes, _agentType.RaycastDown, _agentType.MoveUp);
+      // The new nodes' colliders must be seen by the flight checks that link them.
+      EditorPhysics.Wait();
+      RefreshConnections();
     }
 
     private void CreateChokeNodes()

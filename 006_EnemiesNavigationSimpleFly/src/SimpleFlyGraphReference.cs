@@ -20,12 +20,14 @@ namespace Enemies.NavigationSimpleFly
       set => _graph.DoDrawGizmos = value;
     }
     
+    [ContextMenu("Refresh Connections")]
     private void RefreshConnections()
     {
       if (_graph == null) return;
       _graph.RefreshConnections();
     }
 
+    [ContextMenu("Refresh Graph")]
     private void RefreshGraph()
     {
       if (_graph == null) return;

@@ -40,8 +40,8 @@ namespace Enemies.NavigationSimpleFly
         /// </summary>
         private RaycastHit[] _hits = new RaycastHit[10];
         /// <summary>
-        /// Cached from _connections on first read of ConnectedNodes; SetShut resets it so the next
-        /// read rebuilds it.
+        /// Cached from _connections on first read of ConnectedNodes; every change to _connections
+        /// resets it so the next read rebuilds it.
         /// </summary>
         private List<INode> _runtimeConnections;
 
@@ -115,6 +115,7 @@ namespace Enemies.NavigationSimpleFly
                 OtherNode = otherNode,
                 Lock = true
             });
+            _runtimeConnections = null;
         }
 
         /// <summary>
@@ -158,6 +159,7 @@ namespace Enemies.NavigationSimpleFly
                 count++;
             }
 
+            _runtimeConnections = null;
             return count;
         }
 
@@ -182,6 +184,7 @@ namespace Enemies.NavigationSimpleFly
         public void ClearConnections()
         {
             _connections.RemoveAll(x => !x.Lock);
+            _runtimeConnections = null;
         }
 
         private void OnDrawGizmos()
@@ -259,12 +262,13 @@ namespace Enemies.NavigationSimpleFly
 
         public static SimpleFlyNode Instantiate(Transform parent, SimpleFlyAgentType agentType, Vector3 position, SimpleFlyNode prefab)
         {
-            return null;
+            var node = Instantiate(prefab, parent);
+            node.Init(position, agentType);
+            return node;
         }
 
         /// <summary>
-        /// Built once and reused until SetShut resets it, so changes to _connections made elsewhere
-        /// are not seen until then.
+        /// Built once and reused until _connections changes.
         /// </summary>
         public IReadOnlyList<INode> ConnectedNodes => _runtimeConnections ??= _connections
             .Where(x => !x.Shut)
@@ -305,6 +309,7 @@ namespace Enemies.NavigationSimpleFly
         public void Remove(SimpleFlyNode other)
         {
             _connections.RemoveAll(x => x.OtherNode == other);
+            _runtimeConnections = null;
         }
     }
 }

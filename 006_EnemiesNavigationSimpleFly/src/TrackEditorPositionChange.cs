@@ -27,6 +27,8 @@ namespace Enemies.NavigationSimpleFly
         /// </summary>
         public bool DoKeep => _mode == Mode.InvokeEvent && _doKeep;
 
+        private void Update() => PositionCheck();
+
         private void PositionCheck()
         {
             if (_isInitial)
