@@ -68,6 +68,31 @@ namespace Example
             return scene;
         }
 
+        /// <summary>
+        /// A flying agent at West on the flyer layer: a character controller with the agent's
+        /// steering, and a grope whose front sensor and two side sensors turn it away from
+        /// obstacles.
+        /// </summary>
+        public SimpleFlyAgent AddFlyer()
+        {
+            var flyer = new GameObject("Flyer") { layer = FlyerLayer };
+            flyer.transform.position = West;
+            Sensor(flyer, "Front", new Vector3(0, 0, 1), Vector3.right);
+            Sensor(flyer, "Left", new Vector3(-0.7f, 0, 0.7f), Vector3.right);
+            Sensor(flyer, "Right", new Vector3(0.7f, 0, 0.7f), Vector3.left);
+            var controller = flyer.AddComponent<CharacterController>();
+            var grope = flyer.AddComponent<SimpleFlyGrope>();
+            var agent = flyer.AddComponent<SimpleFlyAgent>();
+            Engine.Set(agent, "_agentType", AgentType);
+            Engine.Set(agent, "_steering._characterController", controller);
+            Engine.Set(agent, "_steering._agentType", AgentType);
+            Engine.Set(agent, "_steering._grope", grope);
+            return agent;
+        }
+
+        private static void Sensor(GameObject flyer, string name, Vector3 offset, Vector3 avoidDirection) =>
+            Engine.Set(Child(flyer, name, offset).gameObject.AddComponent<SimpleFlyGropeSensor>(), "_avoidDirection", avoidDirection);
+
         public static GameObject Box(string name, Vector3 center, Vector3 size, int layer)
         {
             var box = new GameObject(name) { layer = layer };

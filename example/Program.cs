@@ -39,6 +39,7 @@ namespace Example
             Doors();
             EnemyHelpers();
             FlyingGraph();
+            FlyingAgent();
         }
 
         private static void FlyingGraph()
@@ -63,6 +64,7 @@ namespace Example
             scene.Choke.OnOpen.AddListener(() => Console.WriteLine("door opened"));
             scene.Choke.Open();
             ShowPath("door open");
+            Engine.UnloadScene();
         }
 
         private static void Debugging()
@@ -162,6 +164,53 @@ namespace Example
             var target = new Vector3(3, 0, 4);
             Console.WriteLine($"target 5 away in range 5: {Vector3.zero.IsInRange(target, 5)}, in range 4: {Vector3.zero.IsInRange(target, 4)}, " +
                               $"no target: {Vector3.zero.IsInRange(Vector3.positiveInfinity, float.PositiveInfinity)}");
+            Engine.UnloadScene();
+        }
+
+        private static void FlyingAgent()
+        {
+            Console.WriteLine("== Flying navigation: agent");
+            var scene = FlyScene.Build();
+            scene.Graph.DoDrawGizmos = false;
+            var agent = scene.AddFlyer();
+            IPathMover mover = agent;
+            mover.SetDestination(FlyScene.East);
+            for (int second = 1; second <= 20; second++)
+            {
+                Engine.Frame(50);
+                Console.WriteLine($"{second} s: at {agent.transform.position}");
+                if (second == 2)
+                {
+                    Engine.Drawn.Clear();
+                    Engine.DrawGizmos();
+                    Console.WriteLine($"its gizmos: {Engine.Drawn.Count(d => d.Kind == "Ray")} path rays, {Engine.Drawn.Count(d => d.Kind == "Line")} steering lines");
+                }
+                if (Vector3.Distance(agent.transform.position, FlyScene.East) < 0.5f) break;
+            }
+            Engine.Frame(50);
+            Console.WriteLine($"a second after arrival: at {agent.transform.position}");
+
+            mover.SetDestination(FlyScene.West);
+            Engine.Frame(25);
+            mover.StopDestination();
+            var stoppedAt = agent.transform.position;
+            Engine.Frame(25);
+            Console.WriteLine($"sent back west, stopped after half a second at {stoppedAt}, still at {agent.transform.position}");
+
+            var finder = agent.gameObject.AddComponent<SimpleFlyRandomFinder>();
+            Engine.Set(finder, "_agentType", scene.AgentType);
+            finder.SetLimits(8, 1.5f);
+            var tester = agent.gameObject.AddComponent<RoamPointTester>();
+            tester.TryFindRoamPoint();
+            Engine.Frame();
+            Engine.Drawn.Clear();
+            Engine.DrawGizmos();
+            var roamPoint = Engine.Drawn.First(d => d.Kind == "Sphere" && d.Color == Color.green).From;
+            Console.WriteLine($"roam point {roamPoint}, {Vector3.Distance(roamPoint, agent.transform.position):F1} from the agent");
+
+            var weave = new WeaveRequest();
+            finder.TryGetWeavePoint(weave, out weave.Point);
+            Console.WriteLine($"weave point {weave.Point}: {weave.State}");
             Engine.UnloadScene();
         }
     }

@@ -16,8 +16,8 @@ namespace Enemies.NavigationSimpleFly
 
     private void Awake()
     {
-      // May find no component, leaving this null.
-      _stuckable = GetComponentInChildren<IStuckable>();
+      // Without a stuck check among the children, the agent is never stuck.
+      _stuckable = GetComponentInChildren<IStuckable>() ?? new IStuckable.NeverStuck();
       
       var graph = SimpleFly.GetGraph(_agentType);
       if (graph == null) return;

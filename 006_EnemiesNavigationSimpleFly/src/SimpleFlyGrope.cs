@@ -34,8 +34,7 @@ namespace Enemies.NavigationSimpleFly
         SimpleFlyGropeSensor gropeSensor = _sensors[i];
         if (gropeSensor.CanFeelObstacle(layerMask))
         {
-          // The direction is the sensor's local offset, not normalized, so its length follows
-          // sensor placement.
+          // The direction is the sensor's serialized avoid direction, relative to the heading.
           direction = gropeSensor.AvoidDirection;
 
           var position = gropeSensor.transform.position;

@@ -11,9 +11,9 @@ namespace Enemies.NavigationSimpleFly
     private Collider[] _colliders = new Collider[10];
 
     /// <summary>
-    /// Reads the local position; the serialized avoid direction field is not used here.
+    /// The way to turn, relative to the agent's heading, when this sensor touches an obstacle.
     /// </summary>
-    public Vector3 AvoidDirection => transform.localPosition;
+    public Vector3 AvoidDirection => _avoidDirection;
     
     public bool CanFeelObstacle(int layerMask = -1)
     {

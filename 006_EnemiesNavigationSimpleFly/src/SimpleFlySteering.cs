@@ -1,4 +1,5 @@
 using System;
+using General.Debugging;
 using UnityEngine;
 
 namespace Enemies.NavigationSimpleFly
@@ -198,8 +199,19 @@ namespace Enemies.NavigationSimpleFly
             }
         }
 
+        /// <summary>
+        /// The current direction, and the line to the destination node.
+        /// </summary>
         internal void DrawGizmos()
         {
+            if (_transform == null || _destinationNode == null)
+            {
+                return;
+            }
+
+            var position = _transform.position;
+            Draw.Line(position, position + _direction, Color.yellow, Draw.DrawMode.Gizmos);
+            Draw.Line(position, _destinationNode.Position, Color.green, Draw.DrawMode.Gizmos);
         }
 
         private static Quaternion LookRotationIgnoringY(Vector3 direction) => Quaternion.LookRotation(new Vector3(direction.x, 0, direction.z));
