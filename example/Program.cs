@@ -4,6 +4,9 @@ using System.Linq;
 using Doors.Runtime;
 using Enemies.EnemyAi;
 using Enemies.NavigationSimpleFly;
+using ProjectDawn.Navigation;
+using Unity.Entities;
+using Unity.Mathematics;
 using General.Debugging;
 using Enemies.Runtime;
 using TMPro;
@@ -40,6 +43,7 @@ namespace Example
             EnemyHelpers();
             FlyingGraph();
             FlyingAgent();
+            AgentNavigation();
         }
 
         private static void FlyingGraph()
@@ -212,6 +216,40 @@ namespace Example
             finder.TryGetWeavePoint(weave, out weave.Point);
             Console.WriteLine($"weave point {weave.Point}: {weave.State}");
             Engine.UnloadScene();
+        }
+
+        private static void AgentNavigation()
+        {
+            Console.WriteLine("== Agent navigation");
+            var world = DefaultWorldInitialization.Initialize("Default");
+            Console.WriteLine($"groups: {string.Join(" > ", world.UpdateOrder.Where(t => t.Name.EndsWith("Group")).Select(t => t.Name.Replace("SystemGroup", "")))}");
+            var manager = world.EntityManager;
+            var walker = manager.AddWalker(new float3(0, 0, 0), new float3(6, 0, 0));
+            var cylinders = (manager.AddAgent(new float3(0, 0, 20), ShapeType.Cylinder), manager.AddAgent(new float3(0.4f, 0, 20), ShapeType.Cylinder));
+            var circles = (manager.AddAgent(new float3(0, 20, 5), ShapeType.Circle), manager.AddAgent(new float3(0, 20.6f, 5), ShapeType.Circle));
+            var crossing = manager.AddWalker(new float3(-20, 0, 0), new float3(-20, 0, 10));
+            manager.AddComponentData(crossing, new LinkTraversal());
+            manager.AddComponentData(crossing, new LinkTraversalSeek { End = new Portal { Left = new float3(-15, 0, 4), Right = new float3(-15, 0, 6) } });
+            var held = manager.AddWalker(new float3(-30, 0, 0), new float3(-30, 0, 10));
+            manager.AddComponentData(held, new LinkTraversal());
+            var tank = manager.AddTank(new float3(20, 0, 0), new float3(28, 0, 0));
+
+            for (int step = 0; step <= 300; step++)
+            {
+                if (step % 60 == 0)
+                {
+                    Console.WriteLine($"{step / 60} s: walker {manager.Position(walker)}, cylinders {manager.Position(cylinders.Item1).x:F2}..{manager.Position(cylinders.Item2).x:F2}, " +
+                                      $"circles y {manager.Position(circles.Item1).y:F2}..{manager.Position(circles.Item2).y:F2}");
+                    Console.WriteLine($"     crossing {manager.Position(crossing)} on link {manager.IsComponentEnabled<LinkTraversal>(crossing)}, held {manager.Position(held)}, tank {manager.Position(tank)} heading {Heading(manager, tank):F0}");
+                }
+                world.Update();
+            }
+            static float Heading(EntityManager manager, Entity entity)
+            {
+                var forward = math.mul(manager.GetComponentData<Unity.Transforms.LocalTransform>(entity).Rotation, new float3(0, 0, 1));
+                return math.atan2(forward.x, forward.z) * 180 / (float)Math.PI;
+            }
+            Console.WriteLine($"walker stopped: {manager.GetComponentData<AgentBody>(walker).IsStopped}, tank stopped: {manager.GetComponentData<AgentBody>(tank).IsStopped}");
         }
     }
 }
