@@ -161,12 +161,6 @@ namespace Unity.Entities
         public bool HasComponent<T>(Entity entity) => _components.ContainsKey((entity, typeof(T)));
         public T GetComponentData<T>(Entity entity) where T : struct, IComponentData => (T)_components[(entity, typeof(T))];
 
-        public void SetComponentData<T>(Entity entity, T data) where T : struct, IComponentData
-        {
-            if (!HasComponent<T>(entity)) throw new ArgumentException($"{entity} has no {typeof(T).Name}");
-            _components[(entity, typeof(T))] = data;
-        }
-
         public bool IsComponentEnabled<T>(Entity entity) => HasComponent<T>(entity) && !_disabled.Contains((entity, typeof(T)));
 
         public void SetComponentEnabled<T>(Entity entity, bool value)

@@ -285,8 +285,6 @@ namespace UnityEngine
             Names[5] = "UI";
         }
 
-        public int value => _mask;
-
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
 

@@ -33,18 +33,12 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
-        private bool _synced;
-        private Vector3 _syncedPosition;
-
         public bool isTrigger { get; set; }
 
-        internal Vector3 Position => _synced ? _syncedPosition : transform.position;
+        /// <summary>Where physics last saw the transform.</summary>
+        internal Vector3 Position { get; private set; }
 
-        internal void Sync()
-        {
-            _syncedPosition = transform.position;
-            _synced = true;
-        }
+        internal void Sync() => Position = transform.position;
 
         /// <summary>Distance from a point to the shape, zero inside it, with the closest point.</summary>
         internal abstract float Distance(Vector3 point, out Vector3 closest);
