@@ -159,8 +159,7 @@ namespace UnityEngine
         public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo,
             float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            var mask = Colliders(layerMask, queryTriggerInteraction).ToList();
-            hitInfo = Cast(point1, point2, radius, direction, maxDistance, mask.Contains)
+            hitInfo = Cast(point1, point2, radius, direction, maxDistance, c => Matches(c, layerMask, queryTriggerInteraction))
                 .Where(h => h.distance > 0).OrderBy(h => h.distance).FirstOrDefault();
             return hitInfo.collider != null;
         }
@@ -170,9 +169,8 @@ namespace UnityEngine
         public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results,
             float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            var mask = Colliders(layerMask, queryTriggerInteraction).ToList();
             int count = 0;
-            foreach (var hit in Cast(point1, point2, radius, direction, maxDistance, mask.Contains).Take(results.Length))
+            foreach (var hit in Cast(point1, point2, radius, direction, maxDistance, c => Matches(c, layerMask, queryTriggerInteraction)).Take(results.Length))
                 results[count++] = hit;
             return count;
         }
@@ -189,9 +187,10 @@ namespace UnityEngine
         }
 
         private static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction query) =>
-            Engine.Objects.Where(go => (layerMask & (1 << go.layer)) != 0)
-                .SelectMany(go => go.GetComponents<Collider>())
-                .Where(c => query != QueryTriggerInteraction.Ignore || !c.isTrigger);
+            Engine.Objects.SelectMany(go => go.GetComponents<Collider>()).Where(c => Matches(c, layerMask, query));
+
+        private static bool Matches(Collider collider, int layerMask, QueryTriggerInteraction query) =>
+            (layerMask & (1 << collider.gameObject.layer)) != 0 && (query != QueryTriggerInteraction.Ignore || !collider.isTrigger);
 
         // A capsule as spheres along its axis, no farther apart than its radius.
         private static IEnumerable<Vector3> Spheres(Vector3 point0, Vector3 point1, float radius)
