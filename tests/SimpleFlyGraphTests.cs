@@ -40,6 +40,7 @@ namespace Tests
             {
                 Assert.True(Physics.Raycast(node.Position, Vector3.down, out var hit, 20, LayerMask.GetMask("Ground")));
                 Assert.True(scene.AgentType.IsValidPosition(node.Position));
+                Assert.True(node.GetComponent<SphereCollider>().isTrigger);
                 Assert.All(sampled.Where(other => other != node), other => Assert.True(Vector3.Distance(node.Position, other.Position) > 5));
                 Assert.All(node.ConnectedNodes, other => Assert.True(scene.AgentType.IsFlyable(node, other, true) && scene.AgentType.IsFlyable(other, node, true)));
             }
@@ -87,16 +88,18 @@ namespace Tests
             }
             var start = Node(0, 0);
             var goal = Node(10, 0);
-            var nearGoal = Node(8, 3);
-            var nearStart = Node(2, -2);
+            // The bend is first reached the dear way round the far node, then cheaper by the near
+            // one while it is still queued; the detour is shorter than the dear way, longer than
+            // the cheap one.
+            var far = Node(8, 0);
+            var near = Node(2.5f, 2);
+            var bend = Node(5, 3);
+            var detour = Node(5, -6);
             var island = Node(50, 50);
-            foreach (var via in new[] { nearGoal, nearStart })
-            {
-                start.AddLockedConnection(via);
-                via.AddLockedConnection(goal);
-            }
+            foreach (var (from, to) in new[] { (start, far), (far, bend), (start, near), (near, bend), (bend, goal), (start, detour), (detour, goal) })
+                from.AddLockedConnection(to);
 
-            Assert.Equal(new INode[] { start, nearStart, goal }, SimpleFly.FindPath(start, goal));
+            Assert.Equal(new INode[] { start, near, bend, goal }, SimpleFly.FindPath(start, goal));
             Assert.Empty(SimpleFly.FindPath(start, island));
             Assert.Empty(SimpleFly.FindPath(null, goal));
         }

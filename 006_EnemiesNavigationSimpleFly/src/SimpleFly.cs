@@ -100,10 +100,9 @@ namespace Enemies.NavigationSimpleFly
       GScore[neighbor] = _tentativeScore;
       FScore[neighbor] = GScore[neighbor] + Heuristic(neighbor, node);
 
-      // A node already queued keeps its old priority even when its score drops, so the queue order
-      // can lag the scores.
-      if (!OpenList.UnorderedContains(neighbor))
-        OpenList.Enqueue(neighbor, FScore[neighbor]);
+      // Queued again with its new score; a stale entry that comes out later finds its neighbours
+      // already settled.
+      OpenList.Enqueue(neighbor, FScore[neighbor]);
     }
 
     private static void InitAlgorithm(INode originNode, INode destinationNode)

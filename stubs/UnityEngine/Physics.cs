@@ -14,6 +14,13 @@ namespace UnityEngine
         Collide
     }
 
+    public enum SimulationMode
+    {
+        FixedUpdate,
+        Update,
+        Script
+    }
+
     [Flags]
     public enum CollisionFlags
     {
@@ -132,8 +139,16 @@ namespace UnityEngine
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) =>
             IgnoredCollisions[layer1, layer2] = IgnoredCollisions[layer2, layer1] = ignore;
 
-        /// <summary>Steps the physics: every collider is seen where its transform is now.</summary>
+        public static SimulationMode simulationMode { get; set; } = SimulationMode.FixedUpdate;
+
+        /// <summary>Steps the physics, as the engine does only in Script mode.</summary>
         public static void Simulate(float step)
+        {
+            if (simulationMode == SimulationMode.Script) Step();
+        }
+
+        /// <summary>Every collider is seen where its transform is now.</summary>
+        internal static void Step()
         {
             foreach (var collider in Colliders(~0, QueryTriggerInteraction.Collide)) collider.Sync();
         }
