@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Unity.Burst;
 using Unity.Collections;
 using Unity.Entities;
@@ -19,10 +18,12 @@ namespace ProjectDawn.Navigation
         private const int QueryCapacity = 32;
 
         private NativeParallelMultiHashMap<int3, int> m_Map;
+        private NativeList<AgentData> m_Agents;
 
         public void OnCreate(ref SystemState state)
         {
             m_Map = new NativeParallelMultiHashMap<int3, int>(1024, Allocator.Persistent);
+            m_Agents = new NativeList<AgentData>(1024, Allocator.Persistent);
             state.EntityManager.CreateSingleton(new Singleton());
         }
 
@@ -36,18 +37,19 @@ namespace ProjectDawn.Navigation
                 CellSize = CellSize,
             }.ScheduleParallel(state.Dependency);
 
-            // Same query as the hash job, so the hashed indices point into this list.
-            var agents = new List<AgentData>();
+            // Same query as the hash job, added on one thread in query order, so the hashed
+            // indices point into this list.
+            m_Agents.Clear();
             state.Dependency = new CopyAgentsJob
             {
-                Agents = agents,
+                Agents = m_Agents,
                 Colliders = state.GetComponentLookup<AgentCollider>(true),
-            }.ScheduleParallel(state.Dependency);
+            }.Schedule(state.Dependency);
 
             SystemAPI.SetSingleton(new Singleton
             {
                 m_Map = m_Map,
-                m_Agents = agents,
+                m_Agents = m_Agents,
                 m_CellSize = CellSize,
                 m_QueryCapacity = QueryCapacity,
             });
@@ -65,14 +67,14 @@ namespace ProjectDawn.Navigation
         [BurstCompile]
         partial struct CopyAgentsJob : IJobEntity
         {
-            public List<AgentData> Agents;
+            public NativeList<AgentData> Agents;
             [ReadOnly]
             public ComponentLookup<AgentCollider> Colliders;
 
-            void Execute(Entity entity, [EntityIndexInQuery] int entityInQueryIndex, in Agent agent, in AgentBody body, in AgentShape shape, in LocalTransform transform)
+            void Execute(Entity entity, in Agent agent, in AgentBody body, in AgentShape shape, in LocalTransform transform)
             {
                 // An agent without a collider is on no layer, so queries never meet it.
-                Agents.Insert(entityInQueryIndex, new AgentData
+                Agents.Add(new AgentData
                 {
                     Entity = entity,
                     Body = body,
@@ -89,7 +91,7 @@ namespace ProjectDawn.Navigation
         public struct Singleton : IComponentData
         {
             internal NativeParallelMultiHashMap<int3, int> m_Map;
-            internal List<AgentData> m_Agents;
+            internal NativeList<AgentData> m_Agents;
             internal float3 m_CellSize;
             internal int m_QueryCapacity;
 
@@ -118,7 +120,7 @@ namespace ProjectDawn.Navigation
                 // Rounded as HashShapeJob rounds, so the cells are those that agents were hashed into.
                 var start = (int3)math.round(min / m_CellSize);
                 var end = (int3)math.round(max / m_CellSize) + 1;
-                var seen = new HashSet<int>();
+                using var seen = new NativeHashSet<int>(capacity, Allocator.Temp);
                 var count = 0;
                 for (int x = start.x; x < end.x; ++x)
                 for (int y = start.y; y < end.y; ++y)

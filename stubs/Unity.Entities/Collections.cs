@@ -9,6 +9,7 @@ namespace Unity.Collections
 {
     public enum Allocator
     {
+        Temp,
         Persistent
     }
 
@@ -20,6 +21,37 @@ namespace Unity.Collections
     [AttributeUsage(AttributeTargets.Field)]
     public class NativeDisableParallelForRestrictionAttribute : Attribute
     {
+    }
+
+    /// <summary>
+    /// A list that grows as items are added; copies share its items.
+    /// </summary>
+    public struct NativeList<T> where T : unmanaged
+    {
+        private List<T> _list;
+
+        public NativeList(int initialCapacity, Allocator allocator) => _list = new List<T>(initialCapacity);
+
+        public T this[int index] => _list[index];
+
+        public void Add(in T value) => _list.Add(value);
+
+        public void Clear() => _list.Clear();
+    }
+
+    /// <summary>
+    /// A set of distinct values.
+    /// </summary>
+    public struct NativeHashSet<T> : IDisposable where T : unmanaged, IEquatable<T>
+    {
+        private HashSet<T> _set;
+
+        public NativeHashSet(int initialCapacity, Allocator allocator) => _set = new HashSet<T>(initialCapacity);
+
+        /// <summary>False when the value was there already.</summary>
+        public bool Add(T item) => _set.Add(item);
+
+        public void Dispose() => _set = null;
     }
 
     /// <summary>

@@ -230,6 +230,8 @@ namespace Unity.Entities
             World.Updating.EntityManager.Run(job);
             return dependsOn;
         }
+
+        public static JobHandle Schedule<T>(this T job, JobHandle dependsOn) where T : struct, IJobEntity => job.ScheduleParallel(dependsOn);
     }
 
     public class World
