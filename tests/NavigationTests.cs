@@ -75,6 +75,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AgentCollider_AveragesEachNeighbourOnce_ThoughItIsFoundInSeveralCells()
+        {
+            // The neighbour on the right lies in all 4 cells of the query, the one below in 2 of them.
+            var agent = Manager.AddAgent(new float3(0.2f, 0.2f, 0), ShapeType.Circle);
+            Manager.AddAgent(new float3(0.8f, 0.2f, 0), ShapeType.Circle);
+            Manager.AddAgent(new float3(0.2f, -0.1f, 0), ShapeType.Circle);
+            Update(1);
+
+            // Pushes (-0.2, 0) and (0, 0.35), averaged.
+            Assert.Equal(0.1f, Manager.Position(agent).x, 3);
+            Assert.Equal(0.375f, Manager.Position(agent).y, 3);
+        }
+
+        [Fact]
         public void LinkTraversal_SteersToTheExitPortalAndEndsThere_AndHoldsAnAgentWithNoExit()
         {
             var crossing = Manager.AddWalker(float3.zero, new float3(0, 0, 10));
