@@ -40,6 +40,14 @@ namespace Tests
         [Fact]
         public void SimpleFlyAgent_StopDestinationStopsAtOnce_AndItsGizmosDrawThePathAndSteering()
         {
+            // With no graph in the scene the agent has no path, and stays put.
+            var alone = new FlyScene { AgentType = ScriptableObject.CreateInstance<SimpleFlyAgentType>() }.AddFlyer();
+            alone.SetDestination(FlyScene.East);
+            Engine.Frame();
+            alone.StopDestination();
+            Assert.Equal(FlyScene.West, alone.transform.position);
+            Object.Destroy(alone.gameObject);
+
             var scene = FlyScene.Build();
             scene.Graph.DoDrawGizmos = false;
             var agent = scene.AddFlyer();
@@ -88,17 +96,21 @@ namespace Tests
         }
 
         [Fact]
-        public void SimpleFlySteering_ASideCollisionStartsAnAvoidTurn()
+        public void SimpleFlySteering_ASideCollisionStartsAnAvoidTurn_AndAClimbWhenNothingIsOverhead()
         {
             var scene = FlyScene.Build();
             var agent = scene.AddFlyer();
-            agent.SetDestination(agent.transform.position + new Vector3(0, 0, 8));
+            // Above its preferred height over the ground it flies level, to a destination over 10 units away.
+            agent.transform.position += new Vector3(0, 13, 0);
+            agent.SetDestination(agent.transform.position + new Vector3(0, 0, 20));
             Engine.Frame(10);
             var position = agent.transform.position;
             // Low, so that the sensors at the agent's centre do not feel it but the controller hits it.
             FlyScene.Box("Low", position + new Vector3(0, -0.75f, 1), new Vector3(2, 0.5f, 0.8f), 0);
             Engine.Frame(3);
             Assert.InRange(Heading(agent.transform), 55, 125);
+            Engine.Frame(20);
+            Assert.True(agent.transform.position.y > position.y + 0.5f);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Enemies.NavigationSimpleFly;
 using Example;
 using UnityEngine;
@@ -164,6 +165,8 @@ namespace Tests
 
             Engine.Set(scene.Choke, "_isShut", true);
             Assert.All(chokeNodes, n => Assert.Empty(n.ConnectedNodes));
+            Engine.RunCommand(scene.Reference, "Refresh Graph");
+            Assert.All(Nodes(scene).Where(n => n.name.StartsWith("Door")), n => Assert.Empty(n.ConnectedNodes));
         }
 
         [Fact]
@@ -175,11 +178,15 @@ namespace Tests
             var console = Console.Out;
             Console.SetOut(output);
             var outer = Choke(scene, "Door.1");
+            var rotation = outer.transform.rotation;
             outer.transform.position += Vector3.up;
             Engine.Frame();
+            outer.transform.rotation = Quaternion.Euler(0, 45, 0);
+            Engine.Frame(3);
             Console.SetOut(console);
             Assert.Equal(new Vector3(-3, 1.5f, 7.5f), outer.Position);
-            Assert.Contains("cannot be moved manually", output.ToString());
+            Assert.Equal(rotation, outer.transform.rotation);
+            Assert.Equal(2, Regex.Matches(output.ToString(), "cannot be moved manually").Count);
 
             var moved = Sampled(scene)[0];
             moved.ClearConnections();

@@ -60,12 +60,13 @@ namespace Enemies.NavigationSimpleFly
 
     /// <summary>
     /// Moves each tracked node back onto its stored point; nodes without the tracking component
-    /// stay where they are.
+    /// stay where they are, and destroyed nodes are skipped.
     /// </summary>
     public void OnPositionChanged(Vector3 previousPosition)
     {
       foreach (PointAndNode pNode in _nodes)
       {
+        if (pNode.Node == null) continue;
         var trackEditorPositionChange = pNode.Node.GetComponent<TrackEditorPositionChange>();
         if (trackEditorPositionChange) trackEditorPositionChange.ForceMoveTo(pNode.Point.position);
       }
@@ -94,6 +95,10 @@ namespace Enemies.NavigationSimpleFly
       // both ways.
       foreach (SimpleFlyNode chokeNode in chokeNodes)
         middleNode.AddLockedConnection(chokeNode);
+
+      // The new links take the passage's state, so a shut passage stays shut.
+      foreach (PointAndNode pNode in _nodes)
+        pNode.Node.SetShut(_isShut);
       
       return chokeNodes.Concat(new[] { middleNode });
     }

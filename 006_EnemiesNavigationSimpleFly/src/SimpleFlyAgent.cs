@@ -29,15 +29,15 @@ namespace Enemies.NavigationSimpleFly
     public void SetDestination(Vector3 destination)
     {
       _destination = destination;
-      _path.Calculate(transform.position, destination);
+      _path?.Calculate(transform.position, destination);
       NextWaypoint();
       _stuckable.SetActive(true);
     }
 
     private void NextWaypoint()
     {
-      // When the path runs out the agent stops; otherwise it steers to the next waypoint.
-      if (!_path.TryGetNextWaypoint(out var node))
+      // Without a path, or when it runs out, the agent stops; otherwise it steers to the next waypoint.
+      if (_path == null || !_path.TryGetNextWaypoint(out var node))
         StopDestination();
       else
       {
@@ -62,7 +62,7 @@ namespace Enemies.NavigationSimpleFly
     public void StopDestination()
     {
       _isActive = false;
-      _path.Clear();
+      _path?.Clear();
       _stuckable.SetActive(false);
     }
 

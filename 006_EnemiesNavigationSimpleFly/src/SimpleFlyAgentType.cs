@@ -106,7 +106,7 @@ namespace Enemies.NavigationSimpleFly
         return;
       }
 
-      Draw.DrawSolidCapsule(position + _height * Vector3.up * 0.5f, Quaternion.identity, _radius, _height, Color.red);
+      Draw.DrawSolidCapsule(position + _height * Vector3.up * 0.5f, Quaternion.identity, _radius, _height, color);
     }
 
     private const float HighestYPosition = 100f;

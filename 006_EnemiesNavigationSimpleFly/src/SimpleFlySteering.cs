@@ -134,20 +134,13 @@ namespace Enemies.NavigationSimpleFly
             }
 
             // A blocked side starts a turn; the climb or dive below is used only if nothing is
-            // within 2 units overhead.
+            // within 2 units overhead, and comes first, as AddHeight adds nothing once the turn runs.
+            if (!Physics.Raycast(_transform.position, Vector3.up, 2))
+            {
+                AddHeight(_destinationNode.FlexibleHeight ? 1 : -1);
+            }
+
             SetAvoidAngle(_grope.AvoidDuration);
-            if (Physics.Raycast(_transform.position, Vector3.up, 2))
-            {
-                return;
-            }
-
-            if (_destinationNode.FlexibleHeight)
-            {
-                AddHeight(1);
-                return;
-            }
-
-            AddHeight(-1);
         }
 
         /// <summary>

@@ -74,11 +74,12 @@ namespace Enemies.NavigationSimpleFly
         }
 
         /// <summary>
-        /// Moves the node back so it stays tied to its choke point.
+        /// Moves and turns the node back so it stays tied to its choke point.
         /// </summary>
         private void LockPosition(Vector3 previousPosition)
         {
             transform.position = previousPosition;
+            transform.rotation = _previousRotation;
             transform.hasChanged = false;
             Debug.LogError("This node cannot be moved manually, please move the related ChokePoint instead", this);
         }
@@ -110,7 +111,7 @@ namespace Enemies.NavigationSimpleFly
                 return;
             }
 
-            if (_doKeep)
+            if (DoKeep)
             {
                 Gizmos.color = _gizmoColorKeep;
                 Gizmos.DrawWireSphere(transform.position, .2f);
