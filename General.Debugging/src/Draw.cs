@@ -60,11 +60,11 @@ namespace General.Debugging
             if (end == start) return;
             Line(start, end, color, drawMode, duration);
 
-            var ce = (end - start).normalized;
+            var direction = (end - start).normalized;
             // Turning the forward axis by 180 plus or minus the angle points the two head strokes
             // back toward start, spread by arrowheadAngle on each side.
-            var left = Quaternion.LookRotation(ce) * Quaternion.Euler(0f, 180f + arrowheadAngle, 0) * Vector3.forward;
-            var right = Quaternion.LookRotation(ce) * Quaternion.Euler(0f, 180f - arrowheadAngle, 0) * Vector3.forward;
+            var left = Quaternion.LookRotation(direction) * Quaternion.Euler(0f, 180f + arrowheadAngle, 0) * Vector3.forward;
+            var right = Quaternion.LookRotation(direction) * Quaternion.Euler(0f, 180f - arrowheadAngle, 0) * Vector3.forward;
 
             var arrowHeadLeft = end + left * arrowheadLength;
             var arrowHeadRight = end + right * arrowheadLength;
@@ -193,22 +193,22 @@ namespace General.Debugging
         /// Draws the 12 edges of an axis-aligned box between two opposite corners with the current
         /// Gizmos color, so it belongs in a gizmo drawing callback.
         /// </summary>
-        public static void Draw3dBox(Vector3 min, Vector3 maxPosition)
+        public static void Draw3dBox(Vector3 min, Vector3 max)
         {
-            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(maxPosition.x, min.y, min.z));
-            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(min.x, min.y, maxPosition.z));
-            Gizmos.DrawLine(new Vector3(maxPosition.x, min.y, min.z), new Vector3(maxPosition.x, min.y, maxPosition.z));
-            Gizmos.DrawLine(new Vector3(min.x, min.y, maxPosition.z), new Vector3(maxPosition.x, min.y, maxPosition.z));
+            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(max.x, min.y, min.z));
+            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(min.x, min.y, max.z));
+            Gizmos.DrawLine(new Vector3(max.x, min.y, min.z), new Vector3(max.x, min.y, max.z));
+            Gizmos.DrawLine(new Vector3(min.x, min.y, max.z), new Vector3(max.x, min.y, max.z));
 
-            Gizmos.DrawLine(new Vector3(min.x, maxPosition.y, min.z), new Vector3(maxPosition.x, maxPosition.y, min.z));
-            Gizmos.DrawLine(new Vector3(min.x, maxPosition.y, min.z), new Vector3(min.x, maxPosition.y, maxPosition.z));
-            Gizmos.DrawLine(new Vector3(maxPosition.x, maxPosition.y, min.z), new Vector3(maxPosition.x, maxPosition.y, maxPosition.z));
-            Gizmos.DrawLine(new Vector3(min.x, maxPosition.y, maxPosition.z), new Vector3(maxPosition.x, maxPosition.y, maxPosition.z));
+            Gizmos.DrawLine(new Vector3(min.x, max.y, min.z), new Vector3(max.x, max.y, min.z));
+            Gizmos.DrawLine(new Vector3(min.x, max.y, min.z), new Vector3(min.x, max.y, max.z));
+            Gizmos.DrawLine(new Vector3(max.x, max.y, min.z), new Vector3(max.x, max.y, max.z));
+            Gizmos.DrawLine(new Vector3(min.x, max.y, max.z), new Vector3(max.x, max.y, max.z));
 
-            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(min.x, maxPosition.y, min.z));
-            Gizmos.DrawLine(new Vector3(maxPosition.x, min.y, min.z), new Vector3(maxPosition.x, maxPosition.y, min.z));
-            Gizmos.DrawLine(new Vector3(min.x, min.y, maxPosition.z), new Vector3(min.x, maxPosition.y, maxPosition.z));
-            Gizmos.DrawLine(new Vector3(maxPosition.x, min.y, maxPosition.z), new Vector3(maxPosition.x, maxPosition.y, maxPosition.z));
+            Gizmos.DrawLine(new Vector3(min.x, min.y, min.z), new Vector3(min.x, max.y, min.z));
+            Gizmos.DrawLine(new Vector3(max.x, min.y, min.z), new Vector3(max.x, max.y, min.z));
+            Gizmos.DrawLine(new Vector3(min.x, min.y, max.z), new Vector3(min.x, max.y, max.z));
+            Gizmos.DrawLine(new Vector3(max.x, min.y, max.z), new Vector3(max.x, max.y, max.z));
         }
 
         /// <summary>

@@ -71,12 +71,12 @@ namespace General.Debugging
 
                 public float Speed(TrailPoint from)
                 {
-                    var distane = Vector3.Distance(from.Position, _position);
+                    var distance = Vector3.Distance(from.Position, _position);
                     // Both times come from Time.time at construction, read from the physics step,
                     // so points added within one step have equal times and the division gives
                     // infinity or NaN.
                     var time = _time - from._time;
-                    return distane / time;
+                    return distance / time;
                 }
 
             }
