@@ -25,15 +25,15 @@ namespace Doors.Runtime
         /// <summary>
         /// Creates and stores an empty set on first use, so reading the indexer also adds an entry.
         /// </summary>
-        private HashSet<int> GetHash(int index)
+        private HashSet<int> GetHash(int id)
         {
-            if (_connections.TryGetValue(index, out var hash))
+            if (_connections.TryGetValue(id, out var hash))
             {
                 return hash;
             }
             
             hash = new HashSet<int>();
-            _connections[index] = hash;
+            _connections[id] = hash;
             return hash;
         }
 

@@ -114,8 +114,7 @@ namespace Doors.Runtime
         public void AddArea(ref DoorArea newArea)
         {
             // The new id is above every id in use, so ids 0 and 2 left after a merge give 3.
-            int nextIndex = _doorAreas.Max(x => x.Id) + 1;
-            newArea.Id = nextIndex;
+            newArea.Id = _doorAreas.Max(x => x.Id) + 1;
             _doorAreas.Add(newArea);
         }
 
@@ -139,18 +138,18 @@ namespace Doors.Runtime
                 return false;
             }
             
-            int higherIndex = Math.Max(idA, idB);
-            int lowerIndex = Math.Min(idA, idB);
+            int higherId = Math.Max(idA, idB);
+            int lowerId = Math.Min(idA, idB);
 
-            var higher = _doorAreas.First(x => x.Id == higherIndex);
+            var higher = _doorAreas.First(x => x.Id == higherId);
             _doorAreas.Remove(higher);
-            _connections.Merge(lowerIndex, higherIndex);
+            _connections.Merge(lowerId, higherId);
 
             // Open state carries over to the kept area; a closed higher area never closes the
             // lower one.
             if (higher.IsOpen)
             {
-                OpenArea(lowerIndex);
+                OpenArea(lowerId);
             }
             
             return true;
