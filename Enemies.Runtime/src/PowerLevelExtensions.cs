@@ -52,7 +52,7 @@ namespace Enemies.Runtime
         }
         
         /// <summary>
-        /// Strips the "WeaveData_" style prefix and a trailing test suffix, e.g.
+        /// Strips the "WeaponData_" prefix and a trailing test suffix, e.g.
         /// "WeaponData_Rifle_TEST" gives "Rifle".
         /// </summary>
         public static string NiceWeaponName(this string name)

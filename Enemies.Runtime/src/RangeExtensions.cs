@@ -13,7 +13,7 @@ namespace Enemies.Runtime
             // A position of positive infinity is treated as no target and is never in range. Equals
             // compares exactly; the approximate == is false for infinities.
             if (toPosition.Equals(Vector3.positiveInfinity))
-                return default;
+                return false;
             
             actualDistance = Vector3.Distance(fromPosition, toPosition);
             
@@ -27,7 +27,7 @@ namespace Enemies.Runtime
         public static bool IsInRange(this Vector3 fromPosition, Vector3 toPosition, float maxDistance)
         {
             if (toPosition.Equals(Vector3.positiveInfinity))
-                return default;
+                return false;
             
             if (Vector3.Distance(fromPosition, toPosition) > maxDistance)
                 return false;
