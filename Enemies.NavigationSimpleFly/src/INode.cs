@@ -8,7 +8,7 @@ namespace Enemies.NavigationSimpleFly
   {
     Vector3 Position { get; }
     IReadOnlyList<INode> ConnectedNodes { get; }
-    float MinSqrDistanceForConnection { get; }
+    float MaxSqrDistanceForConnection { get; }
     bool FlexibleHeight {get; }
     /// <summary>
     /// Defaults to false for implementers that do not override it.

@@ -28,7 +28,7 @@ namespace Enemies.NavigationSimpleFly
 
       var sqrDistance = (other.Position - node.Position).sqrMagnitude;
       // Compares squared values, so the limit is a squared distance: 900 means 30 units.
-      return sqrDistance <= node.MinSqrDistanceForConnection;
+      return sqrDistance <= node.MaxSqrDistanceForConnection;
     }
 
     /// <summary>

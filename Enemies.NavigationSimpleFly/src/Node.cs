@@ -13,7 +13,7 @@ namespace Enemies.NavigationSimpleFly
 
     public Vector3 Position { get; }
     public IReadOnlyList<INode> ConnectedNodes => _connectedNodes;
-    public float MinSqrDistanceForConnection => ConnectionDistance * ConnectionDistance;
+    public float MaxSqrDistanceForConnection => ConnectionDistance * ConnectionDistance;
     public bool FlexibleHeight => true;
     public bool IsGenerated => false;
 

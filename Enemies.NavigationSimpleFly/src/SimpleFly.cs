@@ -86,7 +86,7 @@ namespace Enemies.NavigationSimpleFly
         EvaluateNeighbor(destinationNode, neighbor);
     }
 
-    private static void EvaluateNeighbor(INode node, INode neighbor)
+    private static void EvaluateNeighbor(INode destinationNode, INode neighbor)
     {
       if (ClosedSet.Contains(neighbor))
         return;
@@ -98,7 +98,7 @@ namespace Enemies.NavigationSimpleFly
 
       CameFrom[neighbor] = _current;
       GScore[neighbor] = _tentativeScore;
-      FScore[neighbor] = GScore[neighbor] + Heuristic(neighbor, node);
+      FScore[neighbor] = GScore[neighbor] + Heuristic(neighbor, destinationNode);
 
       // Queued again with its new score; a stale entry that comes out later finds its neighbours
       // already settled.

@@ -16,8 +16,8 @@ namespace Enemies.NavigationSimpleFly
     /// </summary>
     [SerializeField] [HideInInspector] private int _layer;
     [SerializeField] private LayerMask _groundLayer;
-    [SerializeField] private LayerMask _obstacleLayerMask = (LayerMask)0;
-    [SerializeField] private LayerMask _obstacleLayerMaskInclOtherNodes = (LayerMask)0;
+    [SerializeField] private LayerMask _obstacleLayerMask = 0;
+    [SerializeField] private LayerMask _obstacleLayerMaskInclOtherNodes = 0;
 
     [SerializeField]
     [Tooltip("Node min height above ground")]
@@ -69,7 +69,7 @@ namespace Enemies.NavigationSimpleFly
 
       LayerMask obstacleMask = collideWithOtherNodes ? _obstacleLayerMaskInclOtherNodes : _obstacleLayerMask;
       // Triggers count as hits here, so trigger volumes block flight.
-      if (!Physics.CapsuleCast(point1, point2, _radius, direction, out RaycastHit hit, distance, obstacleMask, QueryTriggerInteraction.Collide))
+      if (!Physics.CapsuleCast(point1, point2, _radius, direction, out _, distance, obstacleMask, QueryTriggerInteraction.Collide))
         return true;
 
       return false;

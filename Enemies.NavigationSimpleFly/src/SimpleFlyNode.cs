@@ -55,7 +55,7 @@ namespace Enemies.NavigationSimpleFly
         /// <summary>
         /// Squared so it can be compared with sqrMagnitude; the default 30 gives 900.
         /// </summary>
-        public float MinSqrDistanceForConnection => _connectionDistance * _connectionDistance;
+        public float MaxSqrDistanceForConnection => _connectionDistance * _connectionDistance;
 
         /// <summary>
         /// True only when a TrackEditorPositionChange component is present and reports DoKeep.
@@ -64,8 +64,8 @@ namespace Enemies.NavigationSimpleFly
         {
             get
             {
-                var trackRootChange = GetComponent<TrackEditorPositionChange>();
-                return trackRootChange != null && trackRootChange.DoKeep;
+                var trackEditorPositionChange = GetComponent<TrackEditorPositionChange>();
+                return trackEditorPositionChange != null && trackEditorPositionChange.DoKeep;
             }
         }
 

@@ -107,9 +107,7 @@ namespace Enemies.NavigationSimpleFly
                 return;
             }
 
-            var direction = _direction;
-            direction.y += value;
-            _direction = direction;
+            _direction.y += value;
         }
 
         private bool IsAvoiding => _avoidTime > 0;
